@@ -228,7 +228,9 @@ namespace PlannerToProjectAddIn
                     if (!nurText)
                     {
                         // Work and resources assignment
-                        double workTotal = (row["Work"] != DBNull.Value ? Convert.ToDouble(row["Work"]) : 0) * 60;
+                        // An invalid Work value was reported in the first pass and counts as no work here.
+                        double workTotal = 0;
+                        try { workTotal = (row["Work"] != DBNull.Value ? Convert.ToDouble(row["Work"]) : 0) * 60; } catch (FormatException) { }
                         // Duration comes back in minutes, so dividing by 480 gives days of 8 hours
                         // each. Example: 1440 minutes gives 3 days.
                         double taskDuration = task.Duration / 480d;

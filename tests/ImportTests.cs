@@ -64,10 +64,14 @@ public class ImportTests
     }
 
     [Fact]
-    public void UnknownResourcesBadPercentAndMissingPredecessorsAreSkipped()
+    public void UnknownResourcesBadWorkBadPercentAndMissingPredecessorsAreSkipped()
     {
+        // The error message box for the bad Work value is closed as soon as it shows.
+        var closer = new System.Windows.Forms.Timer { Interval = 100, Enabled = true };
+        closer.Tick += (sender, e) => System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList().ForEach(f => f.Close());
         Project project = Import(false, table =>
         {
+            table.Rows[2]["Work"] = "viel";
             table.Rows[4]["ResourceName"] = "Ben, Zoe";
             table.Rows[4]["PercentComplete"] = "150";
             table.Rows[4]["Predecessors"] = "9";
@@ -77,5 +81,6 @@ public class ImportTests
         Assert.Equal("Ben", Assert.Single(task.Assignments).ResourceName);
         Assert.Equal(0, task.PercentComplete);
         Assert.Empty(task.TaskDependencies);
+        Assert.Equal(0d, project.Tasks[3].Work);
     }
 }
