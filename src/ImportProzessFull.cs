@@ -258,7 +258,7 @@ namespace PlannerToProjectAddIn
                                     continue;
                                 }
                                 // calculate share of work for each resource
-                                double workPerResource = (workTotal / taskDuration) / resources.Count / 480;
+                                double unitsPerResource = (workTotal / taskDuration) / resources.Count / 480;
                                 List<Microsoft.Office.Interop.MSProject.Assignment> assignments = new List<Microsoft.Office.Interop.MSProject.Assignment>();
                                 foreach (var resName in resources)
                                 {
@@ -283,7 +283,7 @@ namespace PlannerToProjectAddIn
                                 {
                                     try
                                     {
-                                        assignment.Units = workPerResource;
+                                        assignment.Units = unitsPerResource;
                                     }
                                     catch (Exception)
                                     {
